@@ -1,0 +1,23 @@
+using UnityEngine;
+
+/// <summary>
+/// Both callbacks are empty, so this component has no effect when attached.
+/// </summary>
+public class PetManager : MonoBehaviour
+{
+    // Start is called before the first frame update
+    void Start()
+    {
+        
+        
+    }
+
+    // Update is called once per frame
+    void Update()
+    {
+        
+
+    }
+    
+    
+}
