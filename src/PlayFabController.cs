@@ -12,6 +12,7 @@ using UnityEngine.Networking;
 
 public class PlayFabController : MonoBehaviour
 {
+    [SerializeField]
     private TitleManager titleManager;
 
     private string playerName;

@@ -189,6 +189,7 @@ public class UIManager : MonoBehaviour
     void ThingsUpdate()
     {
         itemCounted = 0;
+        thingsIOwnNew.Clear();
         while (true)
         {
             if (itemCounted < itemCount)
@@ -469,7 +470,7 @@ public class UIManager : MonoBehaviour
             result =>
             {
                 playerExp.text = "Exp" + result.Data["Exp"].Value;
-                playerLevMain.text = "Lv." + result.Data["Rank"].Value;
+                playerLevMain.text = "Lv." + result.Data["Level"].Value;
             },
             error =>
             {
@@ -480,6 +481,20 @@ public class UIManager : MonoBehaviour
 
     void NameChange()
     {
+        PlayFabClientAPI.UpdateUserTitleDisplayName(
+            new UpdateUserTitleDisplayNameRequest()
+            {
+                DisplayName = nameChange.text
+            },
+            result =>
+            {
+                playerName.text = "プレイヤー名:" + result.DisplayName;
+            },
+            error =>
+            {
+                Debug.LogError(error.GenerateErrorReport());
+            }
+        );
     }
 
     void SettingQuit()
@@ -773,6 +788,7 @@ public class UIManager : MonoBehaviour
     {
         SE.Instance.Play("ButtonClick");
         petshopPanel.SetActive(true);
+        isAbleToBuy = true;
     }
 
     void MapQuit()
@@ -805,6 +821,7 @@ public class UIManager : MonoBehaviour
     public void PetshopQuit()
     {
         petshopPanel.SetActive(false);
+        isAbleToBuy = false;
     }
     public void PurchaseFood()
     {

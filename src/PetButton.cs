@@ -1,0 +1,12 @@
+using System;
+
+public class PetButton
+{
+    /// <summary>
+    /// GameControllerのリストに並べるペットボタン
+    /// </summary>
+    [Serializable]
+    public class petButtons
+    {
+    }
+}
