@@ -21,11 +21,12 @@ public class TitleTests : GameTest
         Account("first").Data["LoginDate"] = "20000101";
         Player.Find<Button>("startButton").onClick.Invoke();
         var slider = Player.Find<Slider>("loadingSlider");
+        var loadPanel = Find("loadPanel");
         var shown = 0f;
         for (var i = 0; i < 60 && Engine.sceneName == "Title"; i++)
         {
             Player.Frames(1);
-            shown = Math.Max(shown, slider.value);
+            shown = loadPanel.activeSelf ? Math.Max(shown, slider.value) : shown;
         }
         Assert.InRange(shown, 0.1f, 1f);
         Assert.Equal("Main", Engine.sceneName);

@@ -6,7 +6,6 @@ namespace PlayFab.ClientModels
 {
     public class LoginResult
     {
-        public string PlayFabId;
         public bool NewlyCreated;
     }
 
@@ -33,7 +32,6 @@ namespace PlayFab.ClientModels
     public class ItemInstance
     {
         public string ItemId;
-        public string ItemInstanceId;
         public string ItemClass;
         public string DisplayName;
         public int? RemainingUses;
@@ -101,7 +99,6 @@ namespace PlayFab.ClientModels
 
     public class ModifyUserVirtualCurrencyResult
     {
-        public int Balance;
     }
 
     public class GetUserInventoryRequest
@@ -123,7 +120,6 @@ namespace PlayFab.ClientModels
 
     public class PlayerProfileModel
     {
-        public string PlayerId;
         public string DisplayName;
         public DateTime? LastLogin;
     }

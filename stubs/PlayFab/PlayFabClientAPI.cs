@@ -110,10 +110,10 @@ namespace PlayFab
             }
             current.LastLogin = DateTime.UtcNow;
             Save();
-            return new LoginResult { PlayFabId = current.PlayFabId, NewlyCreated = created };
+            return new LoginResult { NewlyCreated = created };
         }
 
-        internal static string NewId() => random.Next().ToString("X8") + random.Next().ToString("X8");
+        static string NewId() => random.Next().ToString("X8") + random.Next().ToString("X8");
 
         internal static PlayFabError Error(PlayFabErrorCode code, string message)
         {
@@ -132,7 +132,7 @@ namespace PlayFab
 
         internal static PlayerProfileModel Profile(Account account)
         {
-            return new PlayerProfileModel { PlayerId = account.PlayFabId, DisplayName = account.DisplayName, LastLogin = account.LastLogin };
+            return new PlayerProfileModel { DisplayName = account.DisplayName, LastLogin = account.LastLogin };
         }
 
         // Does a logged-in player's request now and answers it on a later frame; work returns the result or a PlayFabError.
@@ -228,7 +228,7 @@ namespace PlayFab
                     return PlayFabServer.Error(PlayFabErrorCode.InvalidParams, "No currency " + request.VirtualCurrency);
                 }
                 account.VirtualCurrency[request.VirtualCurrency] += request.Amount;
-                return new ModifyUserVirtualCurrencyResult { Balance = account.VirtualCurrency[request.VirtualCurrency] };
+                return new ModifyUserVirtualCurrencyResult();
             }, resultCallback, errorCallback);
         }
 
@@ -300,7 +300,6 @@ namespace PlayFab
                 var instance = new ItemInstance
                 {
                     ItemId = item.ItemId,
-                    ItemInstanceId = PlayFabServer.NewId(),
                     ItemClass = item.ItemClass,
                     DisplayName = item.DisplayName,
                     RemainingUses = item.Consumable.UsageCount
