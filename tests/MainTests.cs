@@ -130,7 +130,7 @@ public class MainTests : GameTest
     {
         NewPlayer("first", "Alice");
         OtherPlayer("Bob", true);
-        PlayFabServer.Accounts.Values.Single(a => a.DisplayName == "Bob").LastLogin = new DateTime(2026, 12, 1);
+        Account("Bob").LastLogin = new DateTime(2026, 12, 1);
         Run("click friendListButton");
         Assert.Equal(new[] { "名前:Bob", "ラストログイン:" + new DateTime(2026, 12, 1) }, Cards("friendContent"));
         Run("click friendListQuitButton");
