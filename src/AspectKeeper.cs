@@ -12,7 +12,7 @@ public class AspectKeeper : MonoBehaviour
 
     void Update()
     {
-        float screenAspect = (float)Screen.width / (float)Screen.height;
+        float screenAspect = (float)Screen.width / Screen.height;
         // Ratio of target aspect to screen aspect. A 16:9 target on a 4:3 screen gives 1.333, so
         // height becomes 0.75 at y 0.125 (letterbox). Below 1 it pillarboxes instead.
         float cameraAspect = aspectVec.x / aspectVec.y / screenAspect;

@@ -68,8 +68,7 @@ public class GameController : MonoBehaviour
         }
         // Reapplied every frame so the camera follows whichever scene the move buttons last
         // selected.
-        var v = scene[activeScene];
-        _virtualCamera.Follow = v.follow;
+        _virtualCamera.Follow = scene[activeScene].follow;
 
     }
 

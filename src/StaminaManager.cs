@@ -116,12 +116,9 @@ public class StaminaManager : MonoBehaviour
 
     void SavePlayerData()
     {
-        // This is the same dictionary object as PlayerData, so changes to either show in both.
-        Dictionary<string, string> SaveDatas = PlayerData;
-
         PlayFabClientAPI.UpdateUserData(new UpdateUserDataRequest()
         {
-            Data = SaveDatas
+            Data = PlayerData
         },
         result => Debug.Log("Successfully changed"),
         error => Debug.Log(error.GenerateErrorReport()));
