@@ -50,6 +50,6 @@ public class StaminaManager3 : MonoBehaviour
         {
             return;
         }
-        DateTime nowTine = GetTimeNow();
+        DateTime nowTime = GetTimeNow();
     }
 }

@@ -149,20 +149,20 @@ public class UIManager : MonoBehaviour
     
     private void Awake()
     {
-        int ladate;
+        int lastLoginDate;
         UpdateScreen();
         System.DateTime dt = System.DateTime.Now;
         int todate = dt.Year * 10000 + dt.Month * 100 + dt.Day;
         PlayFabClientAPI.GetUserData(new GetUserDataRequest(), result =>
         {
-            ladate = int.Parse(result.Data["LoginDate"].Value);
-            if (todate > ladate)
+            lastLoginDate = int.Parse(result.Data["LoginDate"].Value);
+            if (todate > lastLoginDate)
             {
                 isFirstLogin = false;
                 isLoginBonus = true;
             }
 
-            if (ladate == todate)
+            if (lastLoginDate == todate)
             {
                 isLoginBonus = false;
                 isFirstLogin = true;
