@@ -33,7 +33,7 @@ public class MainTests : GameTest
     }
 
     [Fact]
-    public void M1_StatusShowsAndEachOwnedPetStandsOnceAtItsPlace()
+    public void StatusShowsAndEachOwnedPetStandsOnceAtItsPlace()
     {
         NewPlayer("first", "Alice");
         Assert.Equal("$250000", Text("playerMoney"));
@@ -57,7 +57,7 @@ public class MainTests : GameTest
     }
 
     [Fact]
-    public void M2_LoginBonusAddsMoneyAndCloses()
+    public void LoginBonusAddsMoneyAndCloses()
     {
         NewPlayer("first", "Alice");
         Assert.True(Field<bool>(Live<UIManager>(), "isFirstLogin"));
@@ -68,7 +68,7 @@ public class MainTests : GameTest
     }
 
     [Fact]
-    public void M3_PauseStopsTimeAndResumeRestartsIt()
+    public void PauseStopsTimeAndResumeRestartsIt()
     {
         NewPlayer("first", "Alice");
         Run("click pauseButton");
@@ -80,7 +80,7 @@ public class MainTests : GameTest
     }
 
     [Fact]
-    public void M4_SettingsShowThePlayerAndRenameIt()
+    public void SettingsShowThePlayerAndRenameIt()
     {
         NewPlayer("first", "Alice");
         Run("click settingButton");
@@ -102,7 +102,7 @@ public class MainTests : GameTest
     }
 
     [Fact]
-    public void M5_BackToMenuForgetsTheLoginAndLoadsTitle()
+    public void BackToMenuForgetsTheLoginAndLoadsTitle()
     {
         NewPlayer("first", "Alice");
         Player.Find<Button>("backToMenuButton").onClick.Invoke();
@@ -113,7 +113,7 @@ public class MainTests : GameTest
     }
 
     [Fact]
-    public void M6_M7_MoneyAndMultiplayerPanelsOpenAndClose()
+    public void MoneyAndMultiplayerPanelsOpenAndClose()
     {
         NewPlayer("first", "Alice");
         foreach (var panel in new[] { "money", "multiplayer" })
@@ -126,7 +126,7 @@ public class MainTests : GameTest
     }
 
     [Fact]
-    public void M8_FriendListShowsACardAFriendAndClosingClearsThem()
+    public void FriendListShowsACardAFriendAndClosingClearsThem()
     {
         NewPlayer("first", "Alice");
         OtherPlayer("Bob", true);
@@ -138,7 +138,7 @@ public class MainTests : GameTest
     }
 
     [Fact]
-    public void M9_AddFriendLooksUpAWholeIdAndAddsIt()
+    public void AddFriendLooksUpAWholeIdAndAddsIt()
     {
         NewPlayer("first", "Alice");
         var bob = OtherPlayer("Bob", false);
@@ -164,7 +164,7 @@ public class MainTests : GameTest
     }
 
     [Fact]
-    public void M10_PartyShowsOnlyTeammates()
+    public void PartyShowsOnlyTeammates()
     {
         NewPlayer("first", "Alice");
         OtherPlayer("Bob", true, "teammate");
@@ -178,7 +178,7 @@ public class MainTests : GameTest
     }
 
     [Fact]
-    public void M11_MiniGameLoads()
+    public void MiniGameLoads()
     {
         NewPlayer("first", "Alice");
         Run("click miniGameButton");
@@ -186,7 +186,7 @@ public class MainTests : GameTest
     }
 
     [Fact]
-    public void M12_MapAndPetShopOpenAndClose()
+    public void MapAndPetShopOpenAndClose()
     {
         NewPlayer("first", "Alice");
         Run("click mapButton");
@@ -200,7 +200,7 @@ public class MainTests : GameTest
     }
 
     [Fact]
-    public void M13_BuyingTakesTheNameAndThePriceAndNeedsTheFunds()
+    public void BuyingTakesTheNameAndThePriceAndNeedsTheFunds()
     {
         NewPlayer("first", "Alice");
         var account = Account("first");
@@ -231,7 +231,7 @@ public class MainTests : GameTest
     }
 
     [Fact]
-    public void M14_InventoryShowsACardAnItemAndClosingClearsThem()
+    public void InventoryShowsACardAnItemAndClosingClearsThem()
     {
         NewPlayer("first", "Alice");
         Give("Cat", "Pet", null);
@@ -243,7 +243,7 @@ public class MainTests : GameTest
     }
 
     [Fact]
-    public void M15_CameraCyclesOverThreeTargets()
+    public void CameraCyclesOverThreeTargets()
     {
         NewPlayer("first", "Alice");
         var camera = Live<CinemachineVirtualCamera>();
@@ -258,7 +258,7 @@ public class MainTests : GameTest
     }
 
     [Fact]
-    public void M16_ScreenshotWritesAPng()
+    public void ScreenshotWritesAPng()
     {
         NewPlayer("first", "Alice");
         File.Delete("ScreenShot0.png");
@@ -267,7 +267,7 @@ public class MainTests : GameTest
     }
 
     [Fact]
-    public void M17_StartReadsTheCatalogAndTheStore()
+    public void StartReadsTheCatalogAndTheStore()
     {
         NewPlayer("first", "Alice");
         var game = Live<GameController>();
@@ -276,7 +276,7 @@ public class MainTests : GameTest
     }
 
     [Fact]
-    public void M18_StaminaReadsThePetsAndRecoversAPointPer18000Seconds()
+    public void StaminaReadsThePetsAndRecoversAPointPer18000Seconds()
     {
         NewPlayer("first", "Alice");
         ReturnWith(new Dictionary<string, string> { { "Pets", "{\"list\":[{\"key\":\"Tom\",\"value\":\"Cat\"}]}" } });
@@ -289,7 +289,7 @@ public class MainTests : GameTest
     }
 
     [Fact]
-    public void M19_PetStatsAreReadForTheCurrentPet()
+    public void PetStatsAreReadForTheCurrentPet()
     {
         NewPlayer("first", "Alice");
         ReturnWith(new Dictionary<string, string> { { "PetName", "3" }, { "3_hunger", "5" }, { "3_bored", "6" }, { "3_sleep", "7" } });
@@ -298,7 +298,7 @@ public class MainTests : GameTest
     }
 
     [Fact]
-    public void M20_CameraKeepsSixteenToNine()
+    public void CameraKeepsSixteenToNine()
     {
         Run("call TitleManager.StartGame");
         var camera = Find("Main Camera").GetComponent<Camera>();
@@ -311,7 +311,7 @@ public class MainTests : GameTest
     }
 
     [Fact]
-    public void M21_LeakDetectionModeIsSetAtStart()
+    public void LeakDetectionModeIsSetAtStart()
     {
         NativeLeakDetection.Mode = NativeLeakDetectionMode.Enabled;
         Run("call TitleManager.StartGame");

@@ -20,7 +20,7 @@ public class MiniGameTests : GameTest
     }
 
     [Fact]
-    public void G1_GravityFollowsKeysOrTiltAtItsScaledStrength()
+    public void GravityFollowsKeysOrTiltAtItsScaledStrength()
     {
         Run("axis Horizontal 1");
         Assert.Equal(new Vector3(6.937f, 0f, -6.937f).ToString(), Physics.gravity.ToString());
@@ -36,7 +36,7 @@ public class MiniGameTests : GameTest
     }
 
     [Fact]
-    public void G2_SpotLightsHoldTaggedBodiesAndPushOthersOut()
+    public void SpotLightsHoldTaggedBodiesAndPushOthersOut()
     {
         var spot = Live<SpotLights>();
         var pet = Body("Player", new Vector3(1f, 0f, 0f), new Vector3(1f, 0f, 0f));
@@ -57,7 +57,7 @@ public class MiniGameTests : GameTest
     }
 
     [Fact]
-    public void G3_PanelIsFlattened()
+    public void PanelIsFlattened()
     {
         Assert.Equal(new Vector3(1f, 1f, 0f), Live<PanelController>().transform.localScale);
     }

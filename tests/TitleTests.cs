@@ -8,7 +8,7 @@ using Xunit;
 public class TitleTests : GameTest
 {
     [Fact]
-    public void T1_StartOpensSettingsForANewAccountAndLoadsMainForAReturningOne()
+    public void StartOpensSettingsForANewAccountAndLoadsMainForAReturningOne()
     {
         Run("click startButton");
         Assert.False(Find("startButton").GetComponent<Button>().interactable);
@@ -34,7 +34,7 @@ public class TitleTests : GameTest
     }
 
     [Fact]
-    public void T2_SettingsSaveNothingUntilNameAndBirthdayAreValid()
+    public void SettingsSaveNothingUntilNameAndBirthdayAreValid()
     {
         Run("click startButton");
         Run("type nameInputField Al");
@@ -59,7 +59,7 @@ public class TitleTests : GameTest
     }
 
     [Fact]
-    public void T3_PetChoiceAndShortcutsLoadMain()
+    public void PetChoiceAndShortcutsLoadMain()
     {
         Run("call TitleManager.StartSetting");
         Assert.True(Find("initialSettingPanel").activeSelf);
@@ -75,7 +75,7 @@ public class TitleTests : GameTest
     }
 
     [Fact]
-    public void T4_DebugLogIsOnOnlyInTheEditor()
+    public void DebugLogIsOnOnlyInTheEditor()
     {
         Player.Start(true);
         Assert.True(Debug.unityLogger.logEnabled);
@@ -84,7 +84,7 @@ public class TitleTests : GameTest
     }
 
     [Fact]
-    public void T5_PlayFabControllerLogsInAndInitializesThePlayer()
+    public void PlayFabControllerLogsInAndInitializesThePlayer()
     {
         var title = Live<TitleManager>();
         title.enterInt = 5;
@@ -102,7 +102,7 @@ public class TitleTests : GameTest
     }
 
     [Fact]
-    public void T6_SoundPlaysOnButtonsAndOneSoundObjectOutlivesTheScenes()
+    public void SoundPlaysOnButtonsAndOneSoundObjectOutlivesTheScenes()
     {
         Run("click startButton");
         var source = Field<AudioSource>(SE.Instance, "audioSource");
