@@ -105,6 +105,7 @@ public class GameController : MonoBehaviour
         for (int i = 0; i < uniqRand.Length; i++)
         {
             CaptureScreenshot("ScreenShot" + screenShotTimes.ToString() + ".png");
+            screenShotTimes++;
         }
     }
 

@@ -29,6 +29,7 @@ public class PlayFabController : MonoBehaviour
 
     private void PlayFabAuthService_OnLoginSuccess(LoginResult success)
     {
+        PlayFabAuthService.OnLoginSuccess -= PlayFabAuthService_OnLoginSuccess;
 
         // enterInt 0 marks a newly created account and 1 a returning one.
         if (success.NewlyCreated == true)

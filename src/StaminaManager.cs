@@ -47,7 +47,11 @@ public class StaminaManager : MonoBehaviour
             result =>
             {
                 // Pets is stored as JSON text. JsonDictionary is used because JsonUtility cannot
-                // read a plain Dictionary.
+                // read a plain Dictionary. A player with no Pets keeps the empty PlayerData.
+                if (!result.Data.ContainsKey("Pets"))
+                {
+                    return;
+                }
                 var pets = JsonUtility.FromJson<JsonDictionary<string, string>>(result.Data["Pets"].Value);
                 PlayerData = pets.Dictionary;
 

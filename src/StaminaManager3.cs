@@ -17,14 +17,18 @@ public class StaminaManager3 : MonoBehaviour
     private int startSleep = 0;
     void Start()
     {
-        // A missing key or non-numeric value throws inside the callback, leaving the start values
-        // at 0.
+        // A player with no pet yet keeps the start values at 0. A missing stat or a non-numeric
+        // value throws inside the callback, leaving them at 0 too.
         PlayFabClientAPI.GetUserData(new GetUserDataRequest { },
             result =>
             {
-                // PetName holds a pet number, and its stats are stored under keys such as
-                // "3_hunger".
-                int currentPet = int.Parse(result.Data["PetName"].Value);
+                // PetName holds the current pet's name, and its stats are stored under keys such as
+                // "Tom_hunger".
+                if (!result.Data.ContainsKey("PetName"))
+                {
+                    return;
+                }
+                string currentPet = result.Data["PetName"].Value;
                 startHunger = int.Parse(result.Data[currentPet.ToString() + "_hunger"].Value);
                 startBored = int.Parse(result.Data[currentPet.ToString() + "_bored"].Value);
                 startSleep = int.Parse(result.Data[currentPet.ToString() + "_sleep"].Value);

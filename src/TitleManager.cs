@@ -183,9 +183,10 @@ public class TitleManager : MonoBehaviour
     public void SettingContinueButtonDown()
     {
         Debug.Log("push");
-        if (nameEntered && birthdayEntered && birthmonthEntered && 3 <= playerName.Length && playerName.Length <= 25)
+        if (!settingNow && nameEntered && birthdayEntered && birthmonthEntered && 3 <= playerName.Length && playerName.Length <= 25)
         {
             Debug.Log("good to go");
+            settingNow = true;
 
             PlayFabClientAPI.UpdateUserData(new UpdateUserDataRequest()
             {
@@ -202,6 +203,7 @@ public class TitleManager : MonoBehaviour
 
             },
             error => {
+                settingNow = false;
                 Debug.LogError(error.GenerateErrorReport());
             });
 
@@ -250,6 +252,7 @@ public class TitleManager : MonoBehaviour
         }, 
         error => 
         { 
+            settingNow = false;
             Debug.LogError(error.GenerateErrorReport()); 
         });
     }
@@ -265,7 +268,7 @@ public class TitleManager : MonoBehaviour
              initialSettingPanel2.SetActive(true);
              
          },
-        error => { Debug.LogError(error.GenerateErrorReport()); });
+        error => { settingNow = false; Debug.LogError(error.GenerateErrorReport()); });
     }
 
 

@@ -160,6 +160,7 @@ public class UIManager : MonoBehaviour
             {
                 isFirstLogin = false;
                 isLoginBonus = true;
+                loginBonusPanel.SetActive(true);
             }
 
             if (lastLoginDate == todate)
@@ -234,6 +235,7 @@ public class UIManager : MonoBehaviour
 
         foreach (Button button in petButton)
         {
+            button.onClick.RemoveAllListeners();
             if (button.transform.root.gameObject.name == "Dog(Clone)")
             {
                 button.onClick.AddListener(Dog);
@@ -661,9 +663,13 @@ public class UIManager : MonoBehaviour
                 {
                     Debug.Log("Can't find IT!");
                 }
-                if (error.Error == PlayFabErrorCode.InvalidParams)
+                else if (error.Error == PlayFabErrorCode.InvalidParams)
                 {
                     Debug.Log("Can't find IT!");
+                }
+                else
+                {
+                    Debug.LogError(error.GenerateErrorReport());
                 }
             }
         );

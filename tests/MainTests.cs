@@ -262,8 +262,10 @@ public class MainTests : GameTest
     {
         NewPlayer("first", "Alice");
         File.Delete("ScreenShot0.png");
+        File.Delete("ScreenShot4.png");
         Run("call GameController.ScreenshotButtonDown");
         Assert.Equal(0x89, File.ReadAllBytes("ScreenShot0.png")[0]);
+        Assert.True(File.Exists("ScreenShot4.png"));
     }
 
     [Fact]
@@ -291,8 +293,15 @@ public class MainTests : GameTest
     [Fact]
     public void PetStatsAreReadForTheCurrentPet()
     {
+        // A new player has neither Pets nor a pet yet: the main screen starts without an error.
+        var log = new StringWriter();
+        Console.SetOut(log);
+        Debug.unityLogger.logEnabled = true;
         NewPlayer("first", "Alice");
-        ReturnWith(new Dictionary<string, string> { { "PetName", "3" }, { "3_hunger", "5" }, { "3_bored", "6" }, { "3_sleep", "7" } });
+        Console.SetOut(new StreamWriter(Console.OpenStandardOutput()) { AutoFlush = true });
+        Assert.DoesNotContain("Exception", log.ToString());
+
+        ReturnWith(new Dictionary<string, string> { { "PetName", "Tom" }, { "Tom_hunger", "5" }, { "Tom_bored", "6" }, { "Tom_sleep", "7" } });
         var stats = Live<StaminaManager3>();
         Assert.Equal(new[] { 5, 6, 7 }, new[] { "startHunger", "startBored", "startSleep" }.Select(f => Field<int>(stats, f)));
     }
