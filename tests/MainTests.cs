@@ -20,6 +20,18 @@ public class MainTests : GameTest
         return Find(content).transform.Cast<Transform>().SelectMany(card => card.Cast<Transform>()).Select(t => t.GetComponent<TextMeshProUGUI>().text).ToList();
     }
 
+    // The game's Debug output while the action runs.
+    static string Logged(Action action)
+    {
+        var console = Console.Out;
+        var output = new StringWriter();
+        Console.SetOut(output);
+        Debug.unityLogger.logEnabled = true;
+        action();
+        Console.SetOut(console);
+        return output.ToString();
+    }
+
     // Leaves the main screen and comes back as a returning player, with this user data saved meanwhile.
     static void ReturnWith(Dictionary<string, string> data)
     {
@@ -147,14 +159,12 @@ public class MainTests : GameTest
         Run("click friendCheckButton");
         Assert.Equal("", Text("friendName"));
 
-        var console = Console.Out;
-        var output = new StringWriter();
-        Console.SetOut(output);
-        Debug.unityLogger.logEnabled = true;
-        Run("type friendPlayerID FFFFFFFFFFFFFFFF");
-        Run("click friendCheckButton");
-        Console.SetOut(console);
-        Assert.Contains("Can't find IT!", output.ToString());
+        string log = Logged(() =>
+        {
+            Run("type friendPlayerID FFFFFFFFFFFFFFFF");
+            Run("click friendCheckButton");
+        });
+        Assert.Contains("Can't find IT!", log);
 
         Run("type friendPlayerID " + bob);
         Run("click friendCheckButton");
@@ -294,12 +304,7 @@ public class MainTests : GameTest
     public void PetStatsAreReadForTheCurrentPet()
     {
         // A new player has neither Pets nor a pet yet: the main screen starts without an error.
-        var log = new StringWriter();
-        Console.SetOut(log);
-        Debug.unityLogger.logEnabled = true;
-        NewPlayer("first", "Alice");
-        Console.SetOut(new StreamWriter(Console.OpenStandardOutput()) { AutoFlush = true });
-        Assert.DoesNotContain("Exception", log.ToString());
+        Assert.DoesNotContain("Exception", Logged(() => NewPlayer("first", "Alice")));
 
         ReturnWith(new Dictionary<string, string> { { "PetName", "Tom" }, { "Tom_hunger", "5" }, { "Tom_bored", "6" }, { "Tom_sleep", "7" } });
         var stats = Live<StaminaManager3>();
