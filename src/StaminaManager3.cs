@@ -29,9 +29,9 @@ public class StaminaManager3 : MonoBehaviour
                     return;
                 }
                 string currentPet = result.Data["PetName"].Value;
-                startHunger = int.Parse(result.Data[currentPet.ToString() + "_hunger"].Value);
-                startBored = int.Parse(result.Data[currentPet.ToString() + "_bored"].Value);
-                startSleep = int.Parse(result.Data[currentPet.ToString() + "_sleep"].Value);
+                startHunger = int.Parse(result.Data[currentPet + "_hunger"].Value);
+                startBored = int.Parse(result.Data[currentPet + "_bored"].Value);
+                startSleep = int.Parse(result.Data[currentPet + "_sleep"].Value);
             },
             error =>
             {
